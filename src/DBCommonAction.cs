@@ -332,7 +332,41 @@ namespace COM.QuotationDataBase
         /// <param name="tableName"></param>
         public void DeleteLastData<T>(string baseName, string tableName)
         {
-           
+            try
+            {
+                if (string.IsNullOrEmpty(tableName))
+                {
+                    return;
+                }
+
+                string baBasePath = GetBasePath(baseName);
+
+                if (string.IsNullOrEmpty(baBasePath))
+                {
+                    return;
+                }
+
+                using (var db = new LiteDatabase(baBasePath))
+                {
+                    using (var trans = db.BeginTrans())
+                    {
+                        var aboutStatusDao = db.GetCollection<T>(tableName);
+
+                        List<T> alldata = aboutStatusDao.FindAll().ToList();
+
+                        if (alldata.Count > 0)
+                        {
+                            int index = 0;
+                            aboutStatusDao.Delete(x => ++index == alldata.Count);
+                        }
+                        trans.Commit();
+                    }
+                }
+            }
+            catch (Exception er)
+            {
+                UcfContext.LogError(er.ToString());
+            }
         }
 
         public void InsertDataToTable<T>(T tarObject, string basename, string tablename)

@@ -111,6 +111,14 @@ namespace COM.QuotationDataBase.Tests
         }
 
         [Fact]
+        public void DeleteLastData_RemovesTheLatestRecord()
+        {
+            db.InsertDataToTable(Quotes("a", "b", "c"), "lastbase", "quotes");
+            db.DeleteLastData<Quote>("lastbase", "quotes");
+            Assert.Equal(new[] { "a", "b" }, Names("lastbase", "quotes"));
+        }
+
+        [Fact]
         public void ResetDataToTable_LeavesJustTheList()
         {
             db.InsertDataToTable(Quotes("a", "b"), "resetbase", "quotes");
@@ -161,6 +169,7 @@ namespace COM.QuotationDataBase.Tests
 
             db.InsertDataToTable(Quotes("a", "b"), "nullbase", "quotes");
             db.ResetDataToTable((List<Quote>)null, "nullbase", "quotes");
+            db.DeleteLastData<Quote>("nullbase", "");
             Assert.Equal(new[] { "a", "b" }, Names("nullbase", "quotes"));
         }
 
