@@ -64,7 +64,7 @@ namespace HSUCF.Cache
             dropped = null;
             foreach (string name in names)
             {
-                if (db.CollectionExists(name) && db.GetCollection(name).Count() == 0)
+                if (db.GetCollection(name).Count() == 0)
                 {
                     db.DropCollection(name);
                 }
