@@ -194,6 +194,7 @@ namespace COM.QuotationDataBase
 
                             if (list == null)
                             {
+                                trans.Commit();
                                 return;
                             }
                             db.GetCollection<T>(tableName).Insert(list);
@@ -272,7 +273,7 @@ namespace COM.QuotationDataBase
                             Type tarType = alldata[0].GetType();
 
                             PropertyInfo pinfo = tarType.GetProperty(propertyName);
-                            aboutStatusDao.Delete(x => pinfo.GetValue(x, null).Equals(value));
+                            aboutStatusDao.Delete(x => Equals(pinfo.GetValue(x, null), value));
                         }
                         trans.Commit();
                     }
@@ -313,7 +314,7 @@ namespace COM.QuotationDataBase
                         PropertyInfo pinfo = tarType.GetProperty(propertyName);
                         foreach (var item in listPValue)
                         {
-                            aboutStatusDao.Delete(x => pinfo.GetValue(x, null).Equals(item));
+                            aboutStatusDao.Delete(x => Equals(pinfo.GetValue(x, null), item));
                         }
                     }
                 }

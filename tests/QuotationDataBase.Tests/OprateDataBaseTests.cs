@@ -105,9 +105,9 @@ namespace COM.QuotationDataBase.Tests
         [Fact]
         public void DeleteData_RemovesTheRecordsWithThatValue()
         {
-            db.InsertDataToTable(Quotes("a", "b", "a"), "deletebase", "quotes");
+            db.InsertDataToTable(Quotes("a", null, "b", "a"), "deletebase", "quotes");
             db.DeleteData<Quote, string>("Name", "deletebase", "quotes", "a");
-            Assert.Equal(new[] { "b" }, Names("deletebase", "quotes"));
+            Assert.Equal(new[] { null, "b" }, Names("deletebase", "quotes"));
         }
 
         [Fact]
@@ -132,6 +132,8 @@ namespace COM.QuotationDataBase.Tests
             db.InsertDataToTable(Quotes("a", "b"), "reloadbase", "quotes");
             db.ReloadTable(Quotes("c", "d"), "reloadbase", "quotes");
             Assert.Equal(new[] { "c", "d" }, Names("reloadbase", "quotes"));
+            db.ReloadTable((List<Quote>)null, "reloadbase", "quotes");
+            Assert.Empty(Names("reloadbase", "quotes"));
 
             db.ReloadTable(Quotes("e"), "reloadnew", "quotes");
             Assert.Equal(new[] { "e" }, Names("reloadnew", "quotes"));
