@@ -132,13 +132,13 @@ namespace COM.QuotationDataBase
                     return;
                 }
 
-                string baBasePath = GetBasePath(baseName);
-                if (string.IsNullOrEmpty(baBasePath))
+                string basePath = GetBasePath(baseName);
+                if (string.IsNullOrEmpty(basePath))
                 {
                     return;
                 }
 
-                DeleteFile(baBasePath);
+                DeleteFile(basePath);
             }
             catch (Exception er)
             {
@@ -252,14 +252,14 @@ namespace COM.QuotationDataBase
                     return;
                 }
 
-                string baBasePath = GetBasePath(baseName);
+                string basePath = GetBasePath(baseName);
 
-                if (string.IsNullOrEmpty(baBasePath))
+                if (string.IsNullOrEmpty(basePath))
                 {
                     return;
                 }
 
-                using (var db = new LiteDatabase(baBasePath))
+                using (var db = new LiteDatabase(basePath))
                 {
                     using (var trans = db.BeginTrans())
                     {
@@ -294,14 +294,14 @@ namespace COM.QuotationDataBase
                     return;
                 }
 
-                string baBasePath = GetBasePath(baseName);
+                string basePath = GetBasePath(baseName);
 
-                if (string.IsNullOrEmpty(baBasePath))
+                if (string.IsNullOrEmpty(basePath))
                 {
                     return;
                 }
 
-                using (var db = new LiteDatabase(baBasePath))
+                using (var db = new LiteDatabase(basePath))
                 {
                     var aboutStatusDao = db.GetCollection<T>(tableName);
 
@@ -340,14 +340,14 @@ namespace COM.QuotationDataBase
                     return;
                 }
 
-                string baBasePath = GetBasePath(baseName);
+                string basePath = GetBasePath(baseName);
 
-                if (string.IsNullOrEmpty(baBasePath))
+                if (string.IsNullOrEmpty(basePath))
                 {
                     return;
                 }
 
-                using (var db = new LiteDatabase(baBasePath))
+                using (var db = new LiteDatabase(basePath))
                 {
                     using (var trans = db.BeginTrans())
                     {
