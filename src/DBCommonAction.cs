@@ -84,7 +84,7 @@ namespace COM.QuotationDataBase
 
                 using (LiteDatabase db = new LiteDatabase(InitDBFileByBaseName(baseName)))
                 {
-                    var aboutStatusDao = db.GetCollection<T>(tableName);
+                    var collection = db.GetCollection<T>(tableName);
                 }
             }
             catch (Exception er)
@@ -264,16 +264,16 @@ namespace COM.QuotationDataBase
                     using (var trans = db.BeginTrans())
                     {
 
-                        var aboutStatusDao = db.GetCollection<T>(tableName);
+                        var collection = db.GetCollection<T>(tableName);
 
-                        List<T> alldata = aboutStatusDao.FindAll().ToList();
+                        List<T> alldata = collection.FindAll().ToList();
 
                         if (alldata != null && alldata.Count > 0)
                         {
                             Type tarType = alldata[0].GetType();
 
                             PropertyInfo pinfo = tarType.GetProperty(propertyName);
-                            aboutStatusDao.Delete(x => Equals(pinfo.GetValue(x, null), value));
+                            collection.Delete(x => Equals(pinfo.GetValue(x, null), value));
                         }
                         trans.Commit();
                     }
@@ -303,9 +303,9 @@ namespace COM.QuotationDataBase
 
                 using (var db = new LiteDatabase(basePath))
                 {
-                    var aboutStatusDao = db.GetCollection<T>(tableName);
+                    var collection = db.GetCollection<T>(tableName);
 
-                    List<T> alldata = aboutStatusDao.FindAll().ToList();
+                    List<T> alldata = collection.FindAll().ToList();
 
                     if (alldata != null && alldata.Count > 0)
                     {
@@ -314,7 +314,7 @@ namespace COM.QuotationDataBase
                         PropertyInfo pinfo = tarType.GetProperty(propertyName);
                         foreach (var item in listPValue)
                         {
-                            aboutStatusDao.Delete(x => Equals(pinfo.GetValue(x, null), item));
+                            collection.Delete(x => Equals(pinfo.GetValue(x, null), item));
                         }
                     }
                 }
@@ -351,14 +351,14 @@ namespace COM.QuotationDataBase
                 {
                     using (var trans = db.BeginTrans())
                     {
-                        var aboutStatusDao = db.GetCollection<T>(tableName);
+                        var collection = db.GetCollection<T>(tableName);
 
-                        List<T> alldata = aboutStatusDao.FindAll().ToList();
+                        List<T> alldata = collection.FindAll().ToList();
 
                         if (alldata.Count > 0)
                         {
                             int index = 0;
-                            aboutStatusDao.Delete(x => ++index == alldata.Count);
+                            collection.Delete(x => ++index == alldata.Count);
                         }
                         trans.Commit();
                     }
@@ -454,10 +454,10 @@ namespace COM.QuotationDataBase
 
             using (var db = new LiteDatabase(basePath))
             {
-                var aboutStatusDao = db.GetCollection<T>(tablename);
+                var collection = db.GetCollection<T>(tablename);
                 try
                 {
-                    res = aboutStatusDao.FindAll().ToList();
+                    res = collection.FindAll().ToList();
                 }
                 catch
                 {
