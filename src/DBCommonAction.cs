@@ -22,8 +22,7 @@ namespace COM.QuotationDataBase
             {
                 Directory.CreateDirectory("Config\\sys\\DataBase");
             }
-            string tarName = "Config\\sys\\DataBase\\" + basename + ".db";
-            return tarName;
+            return "Config\\sys\\DataBase\\" + basename + ".db";
         }
 
         /// <summary>
@@ -46,7 +45,7 @@ namespace COM.QuotationDataBase
                 return string.Empty;
             }
 
-            return "Config\\sys\\DataBase\\" + basename + ".db";
+            return tarName;
         }
 
         public void AddDateBase(string basename)
@@ -84,7 +83,7 @@ namespace COM.QuotationDataBase
 
                 using (LiteDatabase db = new LiteDatabase(InitDBFileByBaseName(baseName)))
                 {
-                    var collection = db.GetCollection<T>(tableName);
+                    db.GetCollection<T>(tableName);
                 }
             }
             catch (Exception er)
