@@ -14,7 +14,7 @@ namespace COM.QuotationDataBase.Tests
     }
 
     /// <summary>
-    /// Every job through OprateDataBase.Instance, in a clean working folder for each test.
+    /// Every call of the library through OprateDataBase.Instance, in a clean working folder for each test.
     /// </summary>
     public class OprateDataBaseTests
     {
